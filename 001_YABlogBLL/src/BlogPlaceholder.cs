@@ -1,0 +1,6 @@
+namespace YaBlog.BLL {
+    public class BlogPlaceholder {
+        public BlogPlaceholder() {
+        }
+    }
+}
