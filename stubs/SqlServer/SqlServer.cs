@@ -261,14 +261,18 @@ namespace YABlog.Stubs
             }
             bool isNull = BitConverter.ToUInt64(msg, at) == ulong.MaxValue;
             at += 8;
+            if (isNull)
+            {
+                return DBNull.Value;
+            }
             StringBuilder s = new StringBuilder();
-            for (int chunk; !isNull && (chunk = BitConverter.ToInt32(msg, at)) != 0; )
+            for (int chunk; (chunk = BitConverter.ToInt32(msg, at)) != 0; )
             {
                 at += 4;
                 s.Append(Chars(msg, ref at, chunk / 2));
             }
-            at += isNull ? 0 : 4;
-            return isNull ? (object)DBNull.Value : s.ToString();
+            at += 4;
+            return s.ToString();
         }
 
         // Sends a result set: integers as INTN, datetimes as DATETIMN, all else as NVARCHAR(MAX)
