@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Threading.Tasks;
 using System.Web.UI.WebControls;
 using Xunit;
 
@@ -182,6 +183,8 @@ namespace YABlog.Tests
             Assert.Equal(new[] { "YABlog", "Yet another blog" }, Site.Job(() =>
             {
                 MetaDataBO meta;
+                // Requests at the same time each read it on their own connection
+                Parallel.For(0, 20, i => new MetaDataAction().GetMetaData(out meta));
                 new MetaDataAction().GetMetaData(out meta);
                 return new[] { meta.SITENAME, meta.SUBTITLE };
             }));

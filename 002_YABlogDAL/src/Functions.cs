@@ -8,9 +8,8 @@ using System.Web;
 namespace YABlog.DAL
 {
     /// <summary>
-    /// Every call shares the single static connection created once per process, so two requests
-    /// running at the same time contend for it; each method opens it and closes it again before
-    /// returning.
+    /// Every call opens its own connection from the static connection string and closes it again
+    /// before returning, so two requests can run at the same time.
     /// </summary>
     public class Functions
     {
@@ -18,19 +17,20 @@ namespace YABlog.DAL
         /// Built in the static constructor from the "conString" entry of the "Resources" global
         /// resources, so it needs an HttpContext-hosted application to initialise.
         /// </summary>
-        private static SqlConnection con = null;
+        private static string conString = null;
 
 
         //Static constructor
         static Functions()
         {
             // Initialize the static variable in this Static Constructor
-            con = new SqlConnection(HttpContext.GetGlobalResourceObject("Resources", "conString").ToString());
+            conString = HttpContext.GetGlobalResourceObject("Resources", "conString").ToString();
         }
 
 
         public static DataTable ExecuteSelectCommand(string CommandName)
         {
+            SqlConnection con = new SqlConnection(conString);
             SqlCommand cmd = null;
             DataTable dt = new DataTable(); //returns datatable from database
 
@@ -42,8 +42,6 @@ namespace YABlog.DAL
             try
             {
 
-                // Throws if the shared connection is already open, which is why every path closes
-                // it in finally.
                 con.Open();
 
                 // Execute the command and get the response and return recordset.
@@ -69,7 +67,7 @@ namespace YABlog.DAL
             }
             finally
             {
-                // Make sure the shared connection is not left open after a failure
+                // Make sure the connection is not left open after a failure
                 con.Close();
 
                 // Clean the "cmd" (SqlCommand) object
@@ -90,6 +88,7 @@ namespace YABlog.DAL
         /// </summary>
         public static DataTable ExecuteParamerizedSelectCommand(string CommandName, params SqlParameter[] param)
         {
+            SqlConnection con = new SqlConnection(conString);
             SqlCommand cmd = null;
             DataTable dt = new DataTable(); //returns datatable from database
 
@@ -123,7 +122,7 @@ namespace YABlog.DAL
             }
             finally
             {
-                // Make sure the shared connection is not left open after a failure
+                // Make sure the connection is not left open after a failure
                 con.Close();
 
                 // Clean the "cmd" (SqlCommand) object
@@ -144,6 +143,7 @@ namespace YABlog.DAL
         /// </summary>
         public static bool ExecuteNonQuery(string CommandName, params SqlParameter[] pars)
         {
+            SqlConnection con = new SqlConnection(conString);
             SqlCommand cmd = null;
             int rowsAffected = 0;
 
@@ -173,7 +173,7 @@ namespace YABlog.DAL
             }
             finally
             {
-                // Make sure the shared connection is not left open after a failure
+                // Make sure the connection is not left open after a failure
                 con.Close();
 
                 // Clean the "cmd" (SqlCommand) object
