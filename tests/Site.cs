@@ -28,7 +28,7 @@ namespace YABlog.Tests
             {
                 File.Copy(dll, Path.Combine(dir, "bin", Path.GetFileName(dll)));
             }
-            SqlServer server = new SqlServer(14330, Path.Combine(root, "002_YABlogDAL/sql/schema.sql"), Path.Combine(dir, "yablog.db"));
+            SqlServer server = new SqlServer(14330, Path.Combine(root, "YABlogDAL/sql/schema.sql"), Path.Combine(dir, "yablog.db"));
             new Thread(server.Run) { IsBackground = true }.Start();
             Site site = (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", dir);
             // The first request compiles App_GlobalResources
